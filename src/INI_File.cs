@@ -149,8 +149,9 @@ namespace TESIniTweaker
                 try
                 {
                     // Position carries forward between calls, so keys are matched in file order
-                    // and a later search never finds an earlier key again.
-                    int value = this.FindKey(SectionArchives, "Archive ", plugin, ref enabled, ref disabled, ref Position);
+                    // and a later search never finds an earlier key again. Enabled keys are
+                    // numbered without the disabled ones, as in the game files loop below.
+                    int value = this.FindKey(SectionArchives, "Archive ", plugin - disabled, ref enabled, ref disabled, ref Position);
 
                     if (value < 0)
                     {
@@ -256,7 +257,7 @@ namespace TESIniTweaker
                         throw (new FileNotFoundException(ESX));
                     }
 
-                    PluginFile.ScanPlugin(enabled, fi, coding, ESX, Comment, ref strStatistic_Master, ref strStatistic_Plugin, ref strTimeCreation);
+                    PluginFile.ScanPlugin(enabled, fi, coding, ESX, Comment, out strStatistic_Master, out strStatistic_Plugin, out strTimeCreation);
                 }
                 catch (FileNotFoundException fnfex)
                 {
@@ -402,7 +403,8 @@ namespace TESIniTweaker
             int num = 0;
             // Masters are written before plugins, and one counter of disabled entries runs across
             // both lists, so enabled numbers stay gapless, while disabled lines keep their
-            // original Number, matching how FindKey reads them back.
+            // original Number, matching how FindKey reads them back. Archives are written the
+            // same way with a counter of their own.
             if (indexSection == SectionGameFiles)
             {
                 PluginFile.Master_Files = PluginFile.Master_Files.OrderBy(mf => mf.Number).ToList();
@@ -460,11 +462,12 @@ namespace TESIniTweaker
                     }
                     if (Archives.ArchivesList[archives].Enabled)
                     {
-                        Sections[indexSection].AppendFormat("Archive " + Archives.ArchivesList[archives].Number + "=" + Archives.ArchivesList[archives].Name + "\r\n");
+                        Sections[indexSection].AppendFormat("Archive " + (Archives.ArchivesList[archives].Number - num) + "=" + Archives.ArchivesList[archives].Name + "\r\n");
                     }
                     else
                     {
                         Sections[indexSection].AppendFormat("#Archive " + Archives.ArchivesList[archives].Number + "=" + Archives.ArchivesList[archives].Name + "\r\n");
+                        num++;
                     }
                     if (Archives.ArchivesList[archives].Comment != "")
                     {

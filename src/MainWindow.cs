@@ -728,7 +728,7 @@ namespace TESIniTweaker
                     textBox_Console.Text += GetMessage("Error_SectionNotFound") + textBox_OwnKeySection.Text + "." + "\n";
                 }
             }
-            else KeyNumber = Settings.Instance.FindSetting(textBox_OwnKeyName.Text + "=", out SectionNumber);
+            else KeyNumber = Settings.Instance.FindSetting(textBox_OwnKeyName.Text + "=", ref SectionNumber);
 
             if (textBox_OwnKeyName.Text != "")
             {
