@@ -409,14 +409,12 @@ namespace TESIniTweaker
             {
                 PluginFile.Master_Files = PluginFile.Master_Files.OrderBy(mf => mf.Number).ToList();
 
+                // The header is written even with no masters or plugins, so the section is found
+                // again on the next load. Leading "\r\n" keeps it on its own line after the
+                // previous section's text.
+                Sections[indexSection].AppendFormat("\r\n[Game Files]\r\n");
                 for (int masters = 0; masters < PluginFile.Master_Files.Count; masters++)
                 {
-                    if (masters == 0)
-                    {
-                        // Leading "\r\n" keeps the header on its own line after the previous
-                        // section's text.
-                        Sections[indexSection].AppendFormat("\r\n[Game Files]\r\n");
-                    }
                     if (PluginFile.Master_Files[masters].Enabled)
                     {
                         Sections[indexSection].AppendFormat("GameFile" + (PluginFile.Master_Files[masters].Number - num) + "=" + PluginFile.Master_Files[masters].Name + "\r\n");
@@ -454,12 +452,9 @@ namespace TESIniTweaker
             else if (indexSection == SectionArchives)
             {
                 Archives.ArchivesList = Archives.ArchivesList.OrderBy(mf => mf.Number).ToList();
+                Sections[indexSection].AppendFormat("[Archives]\r\n");
                 for (int archives = 0; archives < Archives.ArchivesList.Count; archives++)
                 {
-                    if (archives == 0)
-                    {
-                        Sections[indexSection].AppendFormat("[Archives]\r\n");
-                    }
                     if (Archives.ArchivesList[archives].Enabled)
                     {
                         Sections[indexSection].AppendFormat("Archive " + (Archives.ArchivesList[archives].Number - num) + "=" + Archives.ArchivesList[archives].Name + "\r\n");

@@ -132,5 +132,21 @@ namespace TESIniTweaker.Tests
             Assert.Equal(new[] { "a.bsa", "b.bsa", "c.bsa" }, found.ConvertAll(f => f.Name));
             Assert.DoesNotContain(found, f => f.Enabled);
         }
+
+        [Fact]
+        public void EmptyListsKeepTheirSectionHeaders()
+        {
+            INI_File.Sections = new List<StringBuilder> { new StringBuilder("[General]\r\nShow FPS=0\r\n\r\n"),
+                new StringBuilder("[Archives]\r\n\r\n"), new StringBuilder("[Game Files]\r\nGameFile0=Mod.esp\r\n\r\n") };
+            INI_File.SectionArchives = 1;
+            INI_File.SectionGameFiles = 2;
+            PluginFile.ScanPlugin(true, WriteHeader("Mod.esp", "", ""), coding, "Mod.esp", "", out _, out _, out _);
+
+            INI_File.RefreshSection(1);
+            INI_File.RefreshSection(2);
+
+            Assert.Equal("[General]\r\nShow FPS=0\r\n\r\n[Archives]\r\n\r\n[Game Files]\r\nGameFile0=Mod.esp\r\n",
+                string.Concat(INI_File.Sections));
+        }
     }
 }
