@@ -17,11 +17,12 @@ namespace TESIniTweaker
             InitializeComponent();
             // Both branches write the culture key back into the shared application properties, so
             // any window opened later reads the value this dialog last set.
-            if (App.Current.Properties["culture"] == "ru-RU")
+            // The language chosen in the main window decides, as in Settings.GetMessage.
+            if (Program_Settings.Instance.Language != "Русский")
             {
-                App.Current.Properties["culture"] = "ru-RU";
+                App.Current.Properties["culture"] = "en-US";
                 // This branch fills the about text with English lines and marks the culture as
-                // Russian.
+                // English.
                 TheAuthor.Text = "Title: Auxiliary Program for Morrowind Coder.\n";
                 // The version comes from the running assembly, so it always matches the build
                 // being shown.
@@ -36,9 +37,9 @@ namespace TESIniTweaker
             }
             else
             {
-                // Any culture value other than the one tested above lands here. It stores the
-                // English culture and fills the about text mostly in Russian.
-                App.Current.Properties["culture"] = "en-US";
+                // The Russian language lands here. It stores the Russian culture and fills the about
+                // text mostly in Russian.
+                App.Current.Properties["culture"] = "ru-RU";
                 TheAuthor.Text = "Название: Auxiliary Program for Morrowind Coder.\n";
                 TheAuthor.Text += "Version " + Assembly.GetExecutingAssembly().GetName().Version.ToString() + "\n";
                 TheAuthor.Text += "Author: Sample Author, 2011 год.\n";

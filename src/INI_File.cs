@@ -76,7 +76,7 @@ namespace TESIniTweaker
         public void Read()
         {
             Encoding encoding;
-            StreamReader srFilePathes;
+            StreamReader srFilePathes = null;
 
 			try
 			{
@@ -90,20 +90,28 @@ namespace TESIniTweaker
 			catch (FileLoadException)
 			{
 				MessageBox.Show(Morrowind_INI[Default].Path + Settings.Instance.GetMessage("Error_CannotReadFile"));
+				return;
 			}
 			catch (FileNotFoundException)
 			{
                 Program_Settings.Instance.AutoLoading = false;
                 Program_Settings.Instance.Serialize();
 				MessageBox.Show(Morrowind_INI[Default].Path + Settings.Instance.GetMessage("Error_FileMissing"));
+				return;
 			}
 			catch (Exception ex)
 			{
 				MessageBox.Show(Settings.Instance.GetMessage("UnknownError") + ex.Message);
+				return;
+			}
+			finally
+			{
+				// Closes the file also when reading it threw.
+				if (srFilePathes != null) srFilePathes.Close();
 			}
 
-            // Runs even when reading failed, in which case INI_Input keeps whatever it held
-            // before.
+            // Runs only when reading succeeded, so neither null nor the previous file's text is
+            // parsed.
             SectionsRegistration();
 
             if ((SectionArchives = FindSection("[Archives]")) == -1)
@@ -144,7 +152,8 @@ namespace TESIniTweaker
 
             string Comment = "";
 
-            for (int plugin = 0; ; plugin++)
+            // A missing section leaves nothing to scan.
+            for (int plugin = 0; SectionArchives != -1; plugin++)
             {
                 try
                 {
@@ -166,7 +175,7 @@ namespace TESIniTweaker
 
                     // AbsPath already ends with a backslash, so plugin_name is joined directly
                     // onto it.
-                    FileInfo fi = new FileInfo(string.Format(Morrowind_INI[Default].AbsPath + plugin_name));
+                    FileInfo fi = new FileInfo(Morrowind_INI[Default].AbsPath + plugin_name);
 
                     if (!fi.Directory.Exists)
                     {
@@ -218,7 +227,7 @@ namespace TESIniTweaker
             Position = 0;
             Encoding coding = Encoding.GetEncoding(1251);
 
-            for (int plugin = 0; ; plugin++)
+            for (int plugin = 0; SectionGameFiles != -1; plugin++)
             {
                 try
                 {
@@ -242,11 +251,18 @@ namespace TESIniTweaker
 
                     string ESX = GetValue(SectionGameFiles, value, ref Comment);
 
-                    // An empty value ends the scan, since the key is present but names no file.
+                    // An empty value ends the scan, since the key is present but names no file; the
+                    // missing files found so far are still reported.
                     if (ESX == "")
+                    {
+                        if (NumGameFiles > 0)
+                        {
+                            MessageBox.Show(Settings.Instance.GetMessage("Error_FileNotFound") + strArchives + ".");
+                        }
                         break;
+                    }
 
-                    FileInfo fi = new FileInfo(string.Format(Morrowind_INI[Default].AbsPath + ESX));
+                    FileInfo fi = new FileInfo(Morrowind_INI[Default].AbsPath + ESX);
 
                     if (!fi.Directory.Exists)
                     {
@@ -417,16 +433,16 @@ namespace TESIniTweaker
                 {
                     if (PluginFile.Master_Files[masters].Enabled)
                     {
-                        Sections[indexSection].AppendFormat("GameFile" + (PluginFile.Master_Files[masters].Number - num) + "=" + PluginFile.Master_Files[masters].Name + "\r\n");
+                        Sections[indexSection].Append("GameFile" + (PluginFile.Master_Files[masters].Number - num) + "=" + PluginFile.Master_Files[masters].Name + "\r\n");
                     }
                     else
                     {
-                        Sections[indexSection].AppendFormat("#GameFile" + PluginFile.Master_Files[masters].Number + "=" + PluginFile.Master_Files[masters].Name + "\r\n");
+                        Sections[indexSection].Append("#GameFile" + PluginFile.Master_Files[masters].Number + "=" + PluginFile.Master_Files[masters].Name + "\r\n");
                         num++;
                     }
                     if (PluginFile.Master_Files[masters].Comment != "")
                     {
-                        Sections[indexSection].AppendFormat(";" + PluginFile.Master_Files[masters].Comment + ";\r\n");
+                        Sections[indexSection].Append(";" + PluginFile.Master_Files[masters].Comment + ";\r\n");
                     }
                 }
 
@@ -436,16 +452,16 @@ namespace TESIniTweaker
                 {
                     if (PluginFile.Plugins[plugins].Enabled)
                     {
-                        Sections[indexSection].AppendFormat("GameFile" + (PluginFile.Plugins[plugins].Number - num) + "=" + PluginFile.Plugins[plugins].Name + "\r\n");
+                        Sections[indexSection].Append("GameFile" + (PluginFile.Plugins[plugins].Number - num) + "=" + PluginFile.Plugins[plugins].Name + "\r\n");
                     }
                     else
                     {
-                        Sections[indexSection].AppendFormat("#GameFile" + PluginFile.Plugins[plugins].Number + "=" + PluginFile.Plugins[plugins].Name + "\r\n");
+                        Sections[indexSection].Append("#GameFile" + PluginFile.Plugins[plugins].Number + "=" + PluginFile.Plugins[plugins].Name + "\r\n");
                         num++;
                     }
                     if (PluginFile.Plugins[plugins].Comment != "")
                     {
-                        Sections[indexSection].AppendFormat(";" + PluginFile.Plugins[plugins].Comment + ";\r\n");
+                        Sections[indexSection].Append(";" + PluginFile.Plugins[plugins].Comment + ";\r\n");
                     }
                 }
             }
@@ -457,16 +473,16 @@ namespace TESIniTweaker
                 {
                     if (Archives.ArchivesList[archives].Enabled)
                     {
-                        Sections[indexSection].AppendFormat("Archive " + (Archives.ArchivesList[archives].Number - num) + "=" + Archives.ArchivesList[archives].Name + "\r\n");
+                        Sections[indexSection].Append("Archive " + (Archives.ArchivesList[archives].Number - num) + "=" + Archives.ArchivesList[archives].Name + "\r\n");
                     }
                     else
                     {
-                        Sections[indexSection].AppendFormat("#Archive " + Archives.ArchivesList[archives].Number + "=" + Archives.ArchivesList[archives].Name + "\r\n");
+                        Sections[indexSection].Append("#Archive " + Archives.ArchivesList[archives].Number + "=" + Archives.ArchivesList[archives].Name + "\r\n");
                         num++;
                     }
                     if (Archives.ArchivesList[archives].Comment != "")
                     {
-                        Sections[indexSection].AppendFormat(";" + Archives.ArchivesList[archives].Comment + ";\r\n");
+                        Sections[indexSection].Append(";" + Archives.ArchivesList[archives].Comment + ";\r\n");
                     }
                 }
             }

@@ -737,10 +737,10 @@ namespace TESIniTweaker
                     try
                     {
                         int NLPosition = 0;
-                        // The value ends at whichever line-break character the comparison picks
-                        // after the key position. Files with CRLF or with bare LF line endings are
-                        // both handled this way.
-                        if (INI_File.Sections[SectionNumber].ToString().IndexOf("\n", KeyNumber) < INI_File.Sections[SectionNumber].ToString().IndexOf("\r", KeyNumber))
+                        // The value ends at the first line-break character after the key
+                        // position, '\n' when no '\r' follows. Files with CRLF or with bare LF
+                        // line endings are both handled this way.
+                        if (INI_File.Sections[SectionNumber].ToString().IndexOf("\r", KeyNumber) == -1 || INI_File.Sections[SectionNumber].ToString().IndexOf("\n", KeyNumber) < INI_File.Sections[SectionNumber].ToString().IndexOf("\r", KeyNumber))
                             NLPosition = INI_File.Sections[SectionNumber].ToString().IndexOf("\n", KeyNumber);
                         else NLPosition = INI_File.Sections[SectionNumber].ToString().IndexOf("\r", KeyNumber);
                         // The value is taken from one character before the returned position up to
@@ -787,8 +787,8 @@ namespace TESIniTweaker
             {
                 try
                 {
-                    // If no section matches, the key is appended to section 0.
-                    int WhatSection = 0;//Расположение данной секции, подходящей под введенное значение
+                    // If no section matches, nothing is created and the console says so.
+                    int WhatSection = -1;//Расположение данной секции, подходящей под введенное значение
                     int i;
                     for (i = 0; i < INI_File.Sections.Count; i++)
                     {
@@ -798,11 +798,18 @@ namespace TESIniTweaker
                             break;
                         }
                     }
-                    // The key goes at the end of the section, followed by an empty line, so a
-                    // following section header still starts on its own line.
-                    INI_File.Sections[WhatSection].Append(textBox_OwnKeyName.Text + "=" + textBox_OwnKeyValue.Text + "\r\n\r\n");
-                    textBox_Console.Text += GetMessage("Console_Parameter") + textBox_OwnKeyName.Text + "=" + textBox_OwnKeyValue.Text + GetMessage("Console_Created") +textBox_OwnKeySection.Text + "\n";
-                    ApplyActivate();
+                    if (WhatSection == -1)
+                    {
+                        textBox_Console.Text += GetMessage("Error_SectionNotFound") + textBox_OwnKeySection.Text + "." + "\n";
+                    }
+                    else
+                    {
+                        // The key goes at the end of the section, followed by an empty line, so a
+                        // following section header still starts on its own line.
+                        INI_File.Sections[WhatSection].Append(textBox_OwnKeyName.Text + "=" + textBox_OwnKeyValue.Text + "\r\n\r\n");
+                        textBox_Console.Text += GetMessage("Console_Parameter") + textBox_OwnKeyName.Text + "=" + textBox_OwnKeyValue.Text + GetMessage("Console_Created") +textBox_OwnKeySection.Text + "\n";
+                        ApplyActivate();
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -999,9 +1006,6 @@ namespace TESIniTweaker
             {
                 try
                 {
-                    // The section list is emptied before the new file becomes current, so no
-                    // section text from the previous file can be written into it.
-                    INI_File.Sections = new List<StringBuilder>();
                     foreach (INI_File ini in INI_File.Morrowind_INI)
                     {
                         // Paths are compared exactly. The same file reached through a different
@@ -1011,11 +1015,17 @@ namespace TESIniTweaker
                            throw new Exception("Этот файл уже присутствует в списке.");
                         }
                     }
+                    // The section list is emptied before the new file becomes current, so no
+                    // section text from the previous file can be written into it. A file already
+                    // in the list leaves the loaded one untouched.
+                    INI_File.Sections = new List<StringBuilder>();
                     INI_File.Morrowind_INI.Add(new INI_File(openDlg.FileName, INI_File.Morrowind_INI.Count)); 
-                    // The new entry becomes the default. Setting SelectedIndex may raise
-                    // Path_Changed before the combo item itself has been added below.
+                    // The new entry becomes the default. Its combo item is only added below, so
+                    // this SelectedIndex is ignored and Path_Changed later sees no change; the
+                    // previous configuration is therefore unloaded here, as Path_Changed does.
                     INI_File.Default = INI_File.Morrowind_INI.Count - 1;
                     ComboBox_GamePath.SelectedIndex = INI_File.Default;
+                    Reset();
                     button_Folder.IsEnabled = true;
                     button_Data_Files.IsEnabled = true;
 

@@ -445,6 +445,9 @@ namespace TESIniTweaker
         {
             try
             {
+                // The live section is read, not the caller's snapshot, so a "0" inserted by an
+                // earlier repair does not shift this key's offset.
+                str = INI_File.Sections[Section].ToString();
                 // Only the single character after '=' is read; "1" means true, any other digit
                 // false. A key just created by FindSetting has '\r' there, which fails to parse
                 // and lands in a handler below.
@@ -474,19 +477,22 @@ namespace TESIniTweaker
         {
             try
             {
+                // The live section is read before FindSetting may append a missing key, so earlier
+                // repairs are seen and an appended key lies past the end of str.
+                str = INI_File.Sections[Section].ToString();
                 Position = FindSetting(Section, key, true);
                 // The value length stops one character before '\n' to drop the '\r' of a CRLF
                 // line. Example: "Max FPS=60\r\n" with the value at 8 and '\n' at 11 gives 11 - 8
-                // - 1 = 2, so "60". A last line with no '\n' makes IndexOf return -1 and Substring
-                // throw, which inserts the default.
-                return int.Parse(str.Substring(Position,
-                     str.IndexOf("\n", Position) - Position - 1));
+                // - 1 = 2, so "60". A last line with no '\n' runs to the end of the text. A key
+                // appended just now lies past the end, so IndexOf throws, which inserts the default.
+                int end = str.IndexOf("\n", Position);
+                if (end == -1) end = str.Length + 1;
+                return int.Parse(str.Substring(Position, end - Position - 1));
             }
             catch (ArgumentOutOfRangeException)
             {
                 // Position holds the offset set just before the failure, so the default text is
-                // inserted after '=' of this key. The str snapshot is not refreshed, so later
-                // reads use text that does not include this insert.
+                // inserted after '=' of this key.
                 INI_File.Sections[Section].Insert(Position, _default);
             }
             catch (FormatException)
@@ -509,10 +515,14 @@ namespace TESIniTweaker
         {
             try
             {
+                // Read live before FindSetting, as in GetInt.
+                str = INI_File.Sections[Section].ToString();
                 Position = FindSetting(Section, key, true);
-                // A value line without a trailing '\n' gives a negative length; only exactly -1 is
-                // skipped, other negative lengths throw and take the handler below.
-                index = str.IndexOf("\n", Position) - Position - 1;
+                // A value line without a trailing '\n' runs to the end of the text. Only an empty
+                // value before a bare '\n' gives -1 and is skipped; a key appended just now lies
+                // past the end of str and throws into the handler below.
+                int end = str.IndexOf("\n", Position);
+                index = (end == -1 ? str.Length + 1 : end) - Position - 1;
                 if (index != -1)
                 {
                     return str.Substring(Position, index);
@@ -531,9 +541,8 @@ namespace TESIniTweaker
         //Сканирование всех возможных настроек из ini-файла
         public void ScanSettings()
         {
-            // t1 is a snapshot taken before any key is added or repaired, so offsets computed from
-            // the live section can drift from it once earlier keys were appended or had text
-            // inserted.
+            // t1 is a snapshot taken before any key is added or repaired; each reader takes the
+            // live section again, so offsets do not drift once earlier keys were repaired.
             string t1 = INI_File.Sections[INI_File.SectionGeneral].ToString();
             int indS = 0;
             

@@ -294,15 +294,10 @@ namespace TESIniTweaker
 
         private void WeatherElement_Changed(object sender, SelectionChangedEventArgs e)
         {
-            if (comboBox_WeatherElement.SelectedItem != null && comboBox_WeatherTime.SelectedItem != null && comboBox_WeatherClass.SelectedItem != null)
-                Parsing(comboBox_WeatherClass.SelectedItem.ToString(), comboBox_WeatherElement.SelectedItem.ToString(), comboBox_WeatherTime.SelectedItem.ToString());
-            else
-                Parsing("Clear", "Sky", "Sunrise");
-
             // Index 3 is "Sun", the only element with an extra "Disc Sunset" time, which becomes
-            // item 4. Parsing above runs before the time list changes. Removing the item for other
-            // elements resets the time to index 0, which fires WeatherTime_Changed and reads the
-            // colour again.
+            // item 4. Parsing below runs after the time list changes, so no other element is read
+            // with that time. Removing the item for other elements resets the time to index 0,
+            // which fires WeatherTime_Changed and reads the colour too.
             if (comboBox_WeatherElement.SelectedIndex == 3)
             {
                 AddWeatherTime("Disc Sunset");
@@ -316,6 +311,11 @@ namespace TESIniTweaker
                     comboBox_WeatherTime.SelectedIndex = 0;
                 }
             }
+
+            if (comboBox_WeatherElement.SelectedItem != null && comboBox_WeatherTime.SelectedItem != null && comboBox_WeatherClass.SelectedItem != null)
+                Parsing(comboBox_WeatherClass.SelectedItem.ToString(), comboBox_WeatherElement.SelectedItem.ToString(), comboBox_WeatherTime.SelectedItem.ToString());
+            else
+                Parsing("Clear", "Sky", "Sunrise");
         }
 
         private void WeatherType_Changed(object sender, SelectionChangedEventArgs e)
@@ -337,9 +337,11 @@ namespace TESIniTweaker
         private void button_Apply_Click(object sender, RoutedEventArgs e)
         {
             ApplyChanges(comboBox_WeatherClass.SelectedItem.ToString(), comboBox_WeatherElement.SelectedItem.ToString(), comboBox_WeatherTime.SelectedItem.ToString());
+            // The stored values are read again from the section just written, so a further edit
+            // of the same colour searches for the applied text.
+            Parsing(comboBox_WeatherClass.SelectedItem.ToString(), comboBox_WeatherElement.SelectedItem.ToString(), comboBox_WeatherTime.SelectedItem.ToString());
 
-            // Apply stays off until a slider moves away from the stored values again. The stored
-            // values are not updated here; Parsing updates them on the next selection change.
+            // Apply stays off until a slider moves away from the stored values again.
             button_Apply.IsEnabled = false;
         }
 

@@ -95,8 +95,8 @@ namespace TESIniTweaker.Tests
         [Fact]
         public void ListsAreReadAndWrittenBackToTheSameText()
         {
-            string archives = "[Archives]\r\nArchive 0=a.bsa\r\n#Archive 1=b.bsa\r\n;old;\r\nArchive 1=c.bsa\r\n\r\n";
-            string gameFiles = "[Game Files]\r\nGameFile0=Main.esm\r\n#GameFile1=Extra.esm\r\nGameFile1=Mod.esp\r\n;my mod;\r\n";
+            string archives = "[Archives]\r\nArchive 0=a.bsa\r\n#Archive 1=b.bsa\r\n;{old};\r\nArchive 1=c.bsa\r\n\r\n";
+            string gameFiles = "[Game Files]\r\nGameFile0=Main.esm\r\n#GameFile1=Extra.esm\r\nGameFile1=Mod.esp\r\n;my {mod};\r\n";
             INI_File.Sections = new List<StringBuilder> { new StringBuilder(archives), new StringBuilder(gameFiles) };
             INI_File.SectionArchives = 0;
             INI_File.SectionGameFiles = 1;
@@ -107,9 +107,9 @@ namespace TESIniTweaker.Tests
             foreach (var (name, enabled, comment) in ReadKeys(ini, 1, "GameFile"))
                 PluginFile.ScanPlugin(enabled, WriteHeader(name, "", ""), coding, name, comment, out _, out _, out _);
             Assert.Equal(new[] { "a.bsa", "b.bsa", "c.bsa" }, Archives.ArchivesList.ConvertAll(a => a.Name));
-            Assert.Equal("old", Archives.ArchivesList[1].Comment);
+            Assert.Equal("{old}", Archives.ArchivesList[1].Comment);
             Assert.False(PluginFile.Master_Files[1].Enabled);
-            Assert.Equal(("Mod.esp", 2, "my mod"), (PluginFile.Plugins[0].Name, PluginFile.Plugins[0].Number, PluginFile.Plugins[0].Comment));
+            Assert.Equal(("Mod.esp", 2, "my {mod}"), (PluginFile.Plugins[0].Name, PluginFile.Plugins[0].Number, PluginFile.Plugins[0].Comment));
 
             ini.Write();
 

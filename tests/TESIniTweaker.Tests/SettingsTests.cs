@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using Xunit;
 
@@ -40,6 +41,27 @@ namespace TESIniTweaker.Tests
             int index = Settings.Instance.FindSetting(0, "Subtitles", true);
             Assert.Equal(general + "Subtitles=\r\n", INI_File.Sections[0].ToString());
             Assert.Equal('\r', INI_File.Sections[0][index]);
+        }
+
+        /// <summary>
+        /// ScanSettings' readers are private, and GetInt names MessageBox, so the two readers that
+        /// run here are called by reflection, with the snapshot ScanSettings passes them.
+        /// </summary>
+        private static object Read(string reader, params object[] args) => typeof(Settings)
+            .GetMethod(reader, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Settings.Instance, args);
+
+        [Fact]
+        public void ReadersFindValuesAfterARepairAndOnAnUnterminatedLastLine()
+        {
+            INI_File.Sections[0] = new StringBuilder("[General]\r\nAllowYesToAll=\r\nShow FPS=1\r\n");
+            string general = INI_File.Sections[0].ToString();
+            Assert.Equal(false, Read("GetBool", 0, general, "AllowYesToAll"));
+            Assert.Equal(true, Read("GetBool", 0, general, "Show FPS"));
+            Assert.Equal("[General]\r\nAllowYesToAll=0\r\nShow FPS=1\r\n", INI_File.Sections[0].ToString());
+
+            INI_File.Sections[1] = new StringBuilder("[LightAttenuation]\r\nQuadraticValue=12.5");
+            Assert.Equal("12.5", Read("GetString", 1, 0, 0, INI_File.Sections[1].ToString(), "QuadraticValue", "16.0"));
+            Assert.Equal("[LightAttenuation]\r\nQuadraticValue=12.5", INI_File.Sections[1].ToString());
         }
 
         [Fact]
