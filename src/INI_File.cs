@@ -76,16 +76,16 @@ namespace TESIniTweaker
         public void Read()
         {
             Encoding encoding;
-            StreamReader srFilePathes = null;
+            StreamReader reader = null;
 
 			try
 			{
 				// Code page 1251 is used for both reading and writing, so the text round-trips
 				// byte for byte when Write saves it.
 				encoding = Encoding.GetEncoding(1251);
-				srFilePathes = new StreamReader(Path, encoding);
-				INI_Input = Convert.ToString(srFilePathes.ReadToEnd());
-				srFilePathes.Close();
+				reader = new StreamReader(Path, encoding);
+				INI_Input = reader.ReadToEnd();
+				reader.Close();
 			}
 			catch (FileLoadException)
 			{
@@ -107,7 +107,7 @@ namespace TESIniTweaker
 			finally
 			{
 				// Closes the file also when reading it threw.
-				if (srFilePathes != null) srFilePathes.Close();
+				if (reader != null) reader.Close();
 			}
 
             // Runs only when reading succeeded, so neither null nor the previous file's text is
@@ -153,14 +153,14 @@ namespace TESIniTweaker
             string Comment = "";
 
             // A missing section leaves nothing to scan.
-            for (int plugin = 0; SectionArchives != -1; plugin++)
+            for (int archive = 0; SectionArchives != -1; archive++)
             {
                 try
                 {
                     // Position carries forward between calls, so keys are matched in file order
                     // and a later search never finds an earlier key again. Enabled keys are
                     // numbered without the disabled ones, as in the game files loop below.
-                    int value = this.FindKey(SectionArchives, "Archive ", plugin - disabled, ref enabled, ref disabled, ref Position);
+                    int value = this.FindKey(SectionArchives, "Archive ", archive - disabled, ref enabled, ref disabled, ref Position);
 
                     if (value < 0)
                     {
@@ -171,11 +171,11 @@ namespace TESIniTweaker
                         break;
                     }
 
-                    string plugin_name = this.GetValue(SectionArchives, value, ref Comment);
+                    string archive_name = this.GetValue(SectionArchives, value, ref Comment);
 
-                    // AbsPath already ends with a backslash, so plugin_name is joined directly
+                    // AbsPath already ends with a backslash, so archive_name is joined directly
                     // onto it.
-                    FileInfo fi = new FileInfo(Morrowind_INI[Default].AbsPath + plugin_name);
+                    FileInfo fi = new FileInfo(Morrowind_INI[Default].AbsPath + archive_name);
 
                     if (!fi.Directory.Exists)
                     {
@@ -183,10 +183,10 @@ namespace TESIniTweaker
                     }
                     if (!fi.Exists)
                     {
-                        throw (new FileNotFoundException(plugin_name));
+                        throw (new FileNotFoundException(archive_name));
                     }
 
-                    Archives.Add(plugin_name, enabled, Comment);
+                    Archives.Add(archive_name, enabled, Comment);
                 }
 				catch (FileNotFoundException fnfex)
 				{
@@ -199,9 +199,9 @@ namespace TESIniTweaker
 					}
 					strArchives += fnfex.Message;
 				}
-				catch (DirectoryNotFoundException ae)
+				catch (DirectoryNotFoundException dnfex)
 				{
-					MessageBox.Show(ae.Message);
+					MessageBox.Show(dnfex.Message);
 					break;
 				}
 				catch (Exception ex)
@@ -219,9 +219,9 @@ namespace TESIniTweaker
             // strArchives is reused to collect missing game file names.
             strArchives = "";
 
-            string strStatistic_Plugin = "";
-            string strStatistic_Master = "";
-            string strTimeCreation = "";
+            string Author = "";
+            string Description = "";
+            string Masters = "";
 
             disabled = 0;
             Position = 0;
@@ -273,7 +273,7 @@ namespace TESIniTweaker
                         throw (new FileNotFoundException(ESX));
                     }
 
-                    PluginFile.ScanPlugin(enabled, fi, coding, ESX, Comment, out strStatistic_Master, out strStatistic_Plugin, out strTimeCreation);
+                    PluginFile.ScanPlugin(enabled, fi, coding, ESX, Comment, out Author, out Description, out Masters);
                 }
                 catch (FileNotFoundException fnfex)
                 {
@@ -284,9 +284,9 @@ namespace TESIniTweaker
                     }
                     strArchives += fnfex.Message;
                 }
-                catch (DirectoryNotFoundException ae)
+                catch (DirectoryNotFoundException dnfex)
                 {
-                    MessageBox.Show(ae.Message);
+                    MessageBox.Show(dnfex.Message);
                     break;
                 }
                 catch (Exception ex)
@@ -353,27 +353,26 @@ namespace TESIniTweaker
         /// </summary>
         public string GetValue(int sectionIndex, int index, ref string Comment)
         {
-            int num = 0;
-            num = Sections[sectionIndex].ToString().IndexOf("\r", index);
+            int lineEnd = Sections[sectionIndex].ToString().IndexOf("\r", index);
             try
             {
-                if (Sections[sectionIndex].ToString().Substring(num + 1, 1) == ";")
+                if (Sections[sectionIndex].ToString().Substring(lineEnd + 1, 1) == ";")
                 {
-                    Comment = Sections[sectionIndex].ToString().Substring(num + 2, Sections[sectionIndex].ToString().IndexOf(";", num + 2) - num - 2);
+                    Comment = Sections[sectionIndex].ToString().Substring(lineEnd + 2, Sections[sectionIndex].ToString().IndexOf(";", lineEnd + 2) - lineEnd - 2);
                 }
-                else if (Sections[sectionIndex].ToString().Substring(num + 2, 1) == ";")
+                else if (Sections[sectionIndex].ToString().Substring(lineEnd + 2, 1) == ";")
                 {
-                    Comment = Sections[sectionIndex].ToString().Substring(num + 3, Sections[sectionIndex].ToString().IndexOf(";", num + 3) - num - 3);
+                    Comment = Sections[sectionIndex].ToString().Substring(lineEnd + 3, Sections[sectionIndex].ToString().IndexOf(";", lineEnd + 3) - lineEnd - 3);
                 }
             }
             catch (ArgumentOutOfRangeException)
             {
             }
-            if (num == -1)
+            if (lineEnd == -1)
             {
-                num = Sections[sectionIndex].ToString().Length;
+                lineEnd = Sections[sectionIndex].ToString().Length;
             }
-            return Sections[sectionIndex].ToString().Substring(index, num - index);
+            return Sections[sectionIndex].ToString().Substring(index, lineEnd - index);
         }
 
         /// <summary>
@@ -383,29 +382,29 @@ namespace TESIniTweaker
         public void SectionsRegistration()
         {
             int startPosition = 0;
-            int num1 = 0;
-            bool flag = true;
-            while (flag)
+            int endPosition = 0;
+            bool moreSections = true;
+            while (moreSections)
             {
                 startPosition = INI_Input.IndexOf('[', startPosition);
-                num1 = INI_Input.IndexOf('[', startPosition + 1);
-                if (num1 < 0)
+                endPosition = INI_Input.IndexOf('[', startPosition + 1);
+                if (endPosition < 0)
                 {
-                    num1 = INI_Input.Length;
-                    flag = false;
+                    endPosition = INI_Input.Length;
+                    moreSections = false;
                 }
                 try
                 {
                     // Called for its range check only; a bad offset throws before anything is
                     // added.
-                    INI_Input.Substring(startPosition, num1 - startPosition);
-                    Sections.Add(new StringBuilder(INI_Input, startPosition, num1 - startPosition, num1 - startPosition));
+                    INI_Input.Substring(startPosition, endPosition - startPosition);
+                    Sections.Add(new StringBuilder(INI_Input, startPosition, endPosition - startPosition, endPosition - startPosition));
                 }
-                catch (Exception exception1)
+                catch (Exception ex)
                 {
-                    MessageBox.Show(Settings.Instance.GetMessage("Error_IncorrectIni") + exception1.Message);
+                    MessageBox.Show(Settings.Instance.GetMessage("Error_IncorrectIni") + ex.Message);
                 }
-                startPosition = num1;
+                startPosition = endPosition;
             }
         }
 
@@ -416,7 +415,7 @@ namespace TESIniTweaker
         public static void RefreshSection(int indexSection)
         {
             Sections[indexSection].Remove(0, Sections[indexSection].Length);
-            int num = 0;
+            int disabled = 0;
             // Masters are written before plugins, and one counter of disabled entries runs across
             // both lists, so enabled numbers stay gapless, while disabled lines keep their
             // original Number, matching how FindKey reads them back. Archives are written the
@@ -433,12 +432,12 @@ namespace TESIniTweaker
                 {
                     if (PluginFile.Master_Files[masters].Enabled)
                     {
-                        Sections[indexSection].Append("GameFile" + (PluginFile.Master_Files[masters].Number - num) + "=" + PluginFile.Master_Files[masters].Name + "\r\n");
+                        Sections[indexSection].Append("GameFile" + (PluginFile.Master_Files[masters].Number - disabled) + "=" + PluginFile.Master_Files[masters].Name + "\r\n");
                     }
                     else
                     {
                         Sections[indexSection].Append("#GameFile" + PluginFile.Master_Files[masters].Number + "=" + PluginFile.Master_Files[masters].Name + "\r\n");
-                        num++;
+                        disabled++;
                     }
                     if (PluginFile.Master_Files[masters].Comment != "")
                     {
@@ -452,12 +451,12 @@ namespace TESIniTweaker
                 {
                     if (PluginFile.Plugins[plugins].Enabled)
                     {
-                        Sections[indexSection].Append("GameFile" + (PluginFile.Plugins[plugins].Number - num) + "=" + PluginFile.Plugins[plugins].Name + "\r\n");
+                        Sections[indexSection].Append("GameFile" + (PluginFile.Plugins[plugins].Number - disabled) + "=" + PluginFile.Plugins[plugins].Name + "\r\n");
                     }
                     else
                     {
                         Sections[indexSection].Append("#GameFile" + PluginFile.Plugins[plugins].Number + "=" + PluginFile.Plugins[plugins].Name + "\r\n");
-                        num++;
+                        disabled++;
                     }
                     if (PluginFile.Plugins[plugins].Comment != "")
                     {
@@ -473,12 +472,12 @@ namespace TESIniTweaker
                 {
                     if (Archives.ArchivesList[archives].Enabled)
                     {
-                        Sections[indexSection].Append("Archive " + (Archives.ArchivesList[archives].Number - num) + "=" + Archives.ArchivesList[archives].Name + "\r\n");
+                        Sections[indexSection].Append("Archive " + (Archives.ArchivesList[archives].Number - disabled) + "=" + Archives.ArchivesList[archives].Name + "\r\n");
                     }
                     else
                     {
                         Sections[indexSection].Append("#Archive " + Archives.ArchivesList[archives].Number + "=" + Archives.ArchivesList[archives].Name + "\r\n");
-                        num++;
+                        disabled++;
                     }
                     if (Archives.ArchivesList[archives].Comment != "")
                     {
