@@ -541,53 +541,54 @@ namespace TESIniTweaker
         //Сканирование всех возможных настроек из ini-файла
         public void ScanSettings()
         {
-            // t1 is a snapshot taken before any key is added or repaired; each reader takes the
-            // live section again, so offsets do not drift once earlier keys were repaired.
-            string t1 = INI_File.Sections[INI_File.SectionGeneral].ToString();
-            int indS = 0;
+            // sectionText is a snapshot taken before any key is added or repaired; each reader
+            // takes the live section again, so offsets do not drift once earlier keys were
+            // repaired.
+            string sectionText = INI_File.Sections[INI_File.SectionGeneral].ToString();
+            int position = 0;
             
             //bool
-            AllowYesToAll = GetBool(INI_File.SectionGeneral, t1, "AllowYesToAll");
-            AllowMultipleEditors = GetBool(INI_File.SectionGeneral, t1, "AllowMultipleEditors");
-            Screen_Shot_Enable = GetBool(INI_File.SectionGeneral, t1, "Screen Shot Enable");
-            Subtitles = GetBool(INI_File.SectionGeneral, t1, "Subtitles");
-            SkipProgramFlows = GetBool(INI_File.SectionGeneral, t1, "SkipProgramFlows");
-            DontThreadLoad = GetBool(INI_File.SectionGeneral, t1, "DontThreadLoad");
-            Disable_Audio = GetBool(INI_File.SectionGeneral, t1, "Disable Audio");
-            Background_Keyboard = GetBool(INI_File.SectionGeneral, t1, "Background Keyboard");
-            ShowHitFader = GetBool(INI_File.SectionGeneral, t1, "ShowHitFader");
-            Show_FPS = GetBool(INI_File.SectionGeneral, t1, "Show FPS");
-            UseExistingTempFile = GetBool(INI_File.SectionGeneral, t1, "UseExistingTempFile");
+            AllowYesToAll = GetBool(INI_File.SectionGeneral, sectionText, "AllowYesToAll");
+            AllowMultipleEditors = GetBool(INI_File.SectionGeneral, sectionText, "AllowMultipleEditors");
+            Screen_Shot_Enable = GetBool(INI_File.SectionGeneral, sectionText, "Screen Shot Enable");
+            Subtitles = GetBool(INI_File.SectionGeneral, sectionText, "Subtitles");
+            SkipProgramFlows = GetBool(INI_File.SectionGeneral, sectionText, "SkipProgramFlows");
+            DontThreadLoad = GetBool(INI_File.SectionGeneral, sectionText, "DontThreadLoad");
+            Disable_Audio = GetBool(INI_File.SectionGeneral, sectionText, "Disable Audio");
+            Background_Keyboard = GetBool(INI_File.SectionGeneral, sectionText, "Background Keyboard");
+            ShowHitFader = GetBool(INI_File.SectionGeneral, sectionText, "ShowHitFader");
+            Show_FPS = GetBool(INI_File.SectionGeneral, sectionText, "Show FPS");
+            UseExistingTempFile = GetBool(INI_File.SectionGeneral, sectionText, "UseExistingTempFile");
 
-            High_Detail_Shadows = GetBool(INI_File.SectionGeneral, t1, "High Detail Shadows");
+            High_Detail_Shadows = GetBool(INI_File.SectionGeneral, sectionText, "High Detail Shadows");
 
             //int
-            ThreadPriority = GetInt(INI_File.SectionGeneral, ref indS, t1, "ThreadPriority", 0);
-            Interior_Cell_Buffer = GetInt(INI_File.SectionGeneral, ref indS, t1, "Interior Cell Buffer", 10);
-            Exterior_Cell_Buffer = GetInt(INI_File.SectionGeneral, ref indS, t1, "Exterior Cell Buffer", 32);
-            Max_FPS = GetInt(INI_File.SectionGeneral, ref indS, t1, "Max FPS", 60);
-            Number_of_Shadows = GetInt(INI_File.SectionGeneral, ref indS, t1, "Number of Shadows", 6);
-            Screen_Shot_Index = GetInt(INI_File.SectionGeneral, ref indS, t1, "Screen Shot Index", 0);
-            Maximum_Shadows_Per_Object = GetInt(INI_File.SectionGeneral, ref indS, t1, "Maximum Shadows Per Object", 1);
+            ThreadPriority = GetInt(INI_File.SectionGeneral, ref position, sectionText, "ThreadPriority", 0);
+            Interior_Cell_Buffer = GetInt(INI_File.SectionGeneral, ref position, sectionText, "Interior Cell Buffer", 10);
+            Exterior_Cell_Buffer = GetInt(INI_File.SectionGeneral, ref position, sectionText, "Exterior Cell Buffer", 32);
+            Max_FPS = GetInt(INI_File.SectionGeneral, ref position, sectionText, "Max FPS", 60);
+            Number_of_Shadows = GetInt(INI_File.SectionGeneral, ref position, sectionText, "Number of Shadows", 6);
+            Screen_Shot_Index = GetInt(INI_File.SectionGeneral, ref position, sectionText, "Screen Shot Index", 0);
+            Maximum_Shadows_Per_Object = GetInt(INI_File.SectionGeneral, ref position, sectionText, "Maximum Shadows Per Object", 1);
 
-            int indString = 0;
+            int valueLength = 0;
             //string
-            Beta_Comment_File = GetString(INI_File.SectionGeneral, ref indS, ref indString, t1, "Beta Comment File", "BetaComments.txt");
-            Screen_Shot_Base_Name = GetString(INI_File.SectionGeneral, ref indS, ref indString, t1, "Screen Shot Base Name", "ScreenShot");
-            PC_Footstep_Volume = GetString(INI_File.SectionGeneral, ref indS, ref indString, t1, "PC Footstep Volume", "0.7");
+            Beta_Comment_File = GetString(INI_File.SectionGeneral, ref position, ref valueLength, sectionText, "Beta Comment File", "BetaComments.txt");
+            Screen_Shot_Base_Name = GetString(INI_File.SectionGeneral, ref position, ref valueLength, sectionText, "Screen Shot Base Name", "ScreenShot");
+            PC_Footstep_Volume = GetString(INI_File.SectionGeneral, ref position, ref valueLength, sectionText, "PC Footstep Volume", "0.7");
 
             //для секции LightAttenuation
-            t1 = INI_File.Sections[INI_File.SectionLightAttenuation].ToString();
+            sectionText = INI_File.Sections[INI_File.SectionLightAttenuation].ToString();
 
             //string
             QuadraticValue = GetString(INI_File.SectionLightAttenuation,
-                ref indS, ref indString, t1, "QuadraticValue", "16.0");
+                ref position, ref valueLength, sectionText, "QuadraticValue", "16.0");
             QuadraticRadiusMult = GetString(INI_File.SectionLightAttenuation,
-                ref indS, ref indString, t1, "QuadraticRadiusMult", "1.0");
+                ref position, ref valueLength, sectionText, "QuadraticRadiusMult", "1.0");
 
             //bool
-            UseLinear = GetBool(INI_File.SectionLightAttenuation, t1, "UseLinear");
-            UseQuadratic = GetBool(INI_File.SectionLightAttenuation, t1, "UseQuadratic");
+            UseLinear = GetBool(INI_File.SectionLightAttenuation, sectionText, "UseLinear");
+            UseQuadratic = GetBool(INI_File.SectionLightAttenuation, sectionText, "UseQuadratic");
 
             //Приведение к корректной записи в ini-файле
             if (UseQuadratic == UseLinear)
@@ -597,12 +598,12 @@ namespace TESIniTweaker
             }
 
             //Для секции PixelWater
-            t1 = INI_File.Sections[INI_File.SectionPixelWater].ToString();
+            sectionText = INI_File.Sections[INI_File.SectionPixelWater].ToString();
 
             // Pixel water values use their own section snapshot; the defaults are 25 and 256 when
             // a value is missing or not a number.
-            SurfaceFPS = GetInt(INI_File.SectionPixelWater, ref indS, t1, "SurfaceFPS", 25);
-            Resolution = GetInt(INI_File.SectionPixelWater, ref indS, t1, "Resolution", 256);
+            SurfaceFPS = GetInt(INI_File.SectionPixelWater, ref position, sectionText, "SurfaceFPS", 25);
+            Resolution = GetInt(INI_File.SectionPixelWater, ref position, sectionText, "Resolution", 256);
         }
         #endregion
         //-----------
