@@ -21,13 +21,13 @@ namespace TESIniTweaker
         /// </summary>
         private Int32 AddWeatherType(String WeatherType)
         {
-            Int32 Tester = INI_Weather.Instance.ScanSections("Weather " + WeatherType);
+            Int32 Section = INI_Weather.Instance.ScanSections("Weather " + WeatherType);
 
-            if (Tester != -1)
+            if (Section != -1)
             {
                 comboBox_WeatherClass.Items.Add(WeatherType);
 
-                return Tester;
+                return Section;
             }
             else
                 return -1;
@@ -93,12 +93,12 @@ namespace TESIniTweaker
 
                 RGB_Color = CurrentElement + " " + CurrentTime + " Color";
 
-                String _Test = INI_File.Sections[_CurrentSection].ToString();
+                String _SectionText = INI_File.Sections[_CurrentSection].ToString();
 
                 Int32 _Index = Settings.Instance.FindSetting(_CurrentSection, RGB_Color, true);
 
                 // Координаты поиска
-                String _Search = _Test.Substring(_Index, _Test.IndexOf("\r", _Index) - _Index);
+                String _Search = _SectionText.Substring(_Index, _SectionText.IndexOf("\r", _Index) - _Index);
 
                 String[] _RGB_Colors = _Search.Split(new Char[] { ',' });
 
@@ -141,9 +141,9 @@ namespace TESIniTweaker
             {
                 Int32 _CurrentSection = SetCurrentSection(CurrentWeather);
 
-                RGB_Color = CurrentElement.ToString() + " " + CurrentTime + " Color";
+                RGB_Color = CurrentElement + " " + CurrentTime + " Color";
 
-                String _Test = INI_File.Sections[_CurrentSection].ToString();
+                String _SectionText = INI_File.Sections[_CurrentSection].ToString();
 
                 String Source_Text = AddNulls(INI_Weather.Instance.Red) + "," + AddNulls(INI_Weather.Instance.Green) + "," + AddNulls(INI_Weather.Instance.Blue);
 
@@ -154,7 +154,7 @@ namespace TESIniTweaker
                 // If there is no "\r" after the index, IndexOf returns -1 and the count goes
                 // negative. That throws ArgumentOutOfRangeException, which the first catch
                 // reports.
-                INI_File.Sections[_CurrentSection].Replace(Source_Text, ReplaceText, _Index, _Test.IndexOf("\r", _Index) - _Index);
+                INI_File.Sections[_CurrentSection].Replace(Source_Text, ReplaceText, _Index, _SectionText.IndexOf("\r", _Index) - _Index);
             }
             catch (System.ArgumentOutOfRangeException)
             {
