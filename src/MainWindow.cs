@@ -868,14 +868,13 @@ namespace TESIniTweaker
                 }
                 if (result == true)
                 {
-                    string a = "", d = "", m = "";
+                    string Author = "", Description = "", Masters = "";
                     Encoding enc = Encoding.GetEncoding(1251);
                     // The file is opened from the current configuration's Data Files path, not
                     // from the folder picked in the dialog. Only the file name is taken from the
                     // dialog.
                     FileInfo fi_esp = new FileInfo(INI_File.Morrowind_INI[INI_File.Default].AbsPath + openDlg.SafeFileName);
-                    fi_esp.LastWriteTime.ToString();
-                    PluginFile.ScanPlugin(true, fi_esp, enc, openDlg.SafeFileName, "", out a, out d, out m);
+                    PluginFile.ScanPlugin(true, fi_esp, enc, openDlg.SafeFileName, "", out Author, out Description, out Masters);
                     try
                     {
                         // Refresh throws InvalidOperationException while the grid is still in an
@@ -913,11 +912,10 @@ namespace TESIniTweaker
                 }
                 if (result == true)
                 {
-                    string a = "", d = "", m = "";
+                    string Author = "", Description = "", Masters = "";
                     Encoding enc = Encoding.GetEncoding(1251);
                     FileInfo fi_esm = new FileInfo(INI_File.Morrowind_INI[INI_File.Default].AbsPath + openDlg.SafeFileName);
-                    fi_esm.LastWriteTime.ToString();
-                    PluginFile.ScanPlugin(true, fi_esm, enc, openDlg.SafeFileName, "", out a, out d, out m);
+                    PluginFile.ScanPlugin(true, fi_esm, enc, openDlg.SafeFileName, "", out Author, out Description, out Masters);
                     try
                     {
                         // A new master shifts every plugin number up by one, so plugins are
@@ -1158,10 +1156,10 @@ namespace TESIniTweaker
         {
             if (INI_File.Morrowind_INI.Count > 0)
             {
-                FileInfo fi_esm = new FileInfo(INI_File.Morrowind_INI[INI_File.Default].Path);
+                FileInfo fi_ini = new FileInfo(INI_File.Morrowind_INI[INI_File.Default].Path);
                 // The folder is taken from the configuration file's own directory, not from the
                 // stored Data Files path.
-                System.Diagnostics.Process.Start("explorer.exe", fi_esm.Directory.ToString());
+                System.Diagnostics.Process.Start("explorer.exe", fi_ini.Directory.ToString());
             }
         }
 
